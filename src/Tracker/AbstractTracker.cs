@@ -14,6 +14,23 @@ namespace Tracklink.Tracker
 
     #endregion
 
+    /// <summary>
+    /// A tracker the user can integrate with: its name and how its artifact ids read.
+    /// </summary>
+    public abstract class AbstractTracker
+    {
+        public abstract String Name { get; }
+
+        public virtual String DisplayName
+        {
+            get { return Name; }
+        }
+
+        public abstract String ArtifactIdRegex { get; }
+
+        public abstract String ArtifactIdFromUrlExtractorRegex { get; }
+    }
+
     public enum ArtifactStatus
     {
         OK, UNRECOGNIZED_URL, NO_CONNECTION, NO_ARTIFACT, WAIT_CONNECTION_SETUP, WAIT_DOWNLOADING, PLACEHOLDER

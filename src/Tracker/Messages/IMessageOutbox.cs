@@ -25,9 +25,13 @@ namespace Tracklink.Tracker.Messages {
     /// <summary>
     /// Each message is queued; while Port is 0 it is held back and goes out once a non-zero port is
     /// set.
+    /// listenPort is the port of the current inbox connection; the tracker sends its replies there.
     /// </summary>
     void Ping(int listenPort, int connectionId, string name, string shortName);
 
+    /// <summary>
+    /// Keys are artifact URLs and values their load options.
+    /// </summary>
     void SubscribeArtifacts(int listenPort, IDictionary<string/*URI*/, string[]/*watch in these collections*/> subscriptions);
 
     void UnsubscribeArtifacts(int listenPort, IEnumerable<string /*URI*/> urls);

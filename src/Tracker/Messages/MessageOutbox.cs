@@ -48,17 +48,19 @@ namespace Tracklink.Tracker.Messages {
       _proxy.UseIntTag = true;
       _proxy.UseStringTag = false;
       _dispatcher = Dispatcher.CurrentDispatcher;
-      // Blocks this thread until Stop() shuts the dispatcher down, which is why Start() must run
-      // on its own thread.
-      Dispatcher.Run();
+      // Blocks this thread until Stop() exits the frame, which is why Start() must run on its own
+      // thread. A frame of its own, as Dispatcher.Run pushes: Mono's Run shares one frame among
+      // all dispatchers of the process.
+      Dispatcher.PushFrame(new DispatcherFrame());
     }
 
     public void Stop() {
       Util.log.Log(
         "message outbox: began shutdown thread " + _dispatcher.Thread.ManagedThreadId + ". ",
         LogMessageType.STOPPED);
-      // Needs Start() to have run first, since _dispatcher is set there.
-      _dispatcher.BeginInvokeShutdown(DispatcherPriority.Normal);
+      // Needs Start() to have run first, since _dispatcher is set there. ExitAllFrames, run on the
+      // outbox thread, ends its Dispatcher.Run.
+      DispatcherEx.BeginInvoke(_dispatcher, Dispatcher.ExitAllFrames);
     }
 
     public void Ping(int listenPort, int connectionId, string name, string shortName) {
@@ -162,7 +164,11 @@ namespace Tracklink.Tracker.Messages {
     }
 
     private void OnOutboxPortSet() {
-      foreach(Action action in _postponedMessages) {
+      // Held messages go out once: the list is emptied before they are sent, and a port of 0
+      // holds them again.
+      Action[] postponed = _postponedMessages.ToArray();
+      _postponedMessages.Clear();
+      foreach(Action action in postponed) {
         SendMessage(action);
       }
     }

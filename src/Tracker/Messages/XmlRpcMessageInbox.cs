@@ -42,8 +42,8 @@ namespace Tracklink.Tracker.Messages {
         public void Start() {
             // Start and Stop are no-ops when already in the requested state.
             if (_started) return;
-            // Channel properties are rebuilt on each attempt, so a retry after a SocketException
-            // binds the newly incremented port. The loop ends only when some port binds.
+            // Channel properties are rebuilt on each attempt, so a retry after a busy port (a
+            // SocketException, or under Mono an HttpListenerException) binds the newly incremented port. The loop ends only when some port binds.
             IncreasePortUntilSucceed(() => _channel = new HttpServerChannel(CreateChannelProperties(), new XmlRpcServerFormatterSinkProvider()));
             // Clients address the service at the "RPC2" endpoint. Stop disconnects this same
             // object.
@@ -91,7 +91,7 @@ namespace Tracklink.Tracker.Messages {
                     action();
                     success = true;
                 }
-                catch (SocketException) {
+                catch (Exception e) when (e is SocketException || e is System.Net.HttpListenerException) {
                     Port += 1;
                     if (Port > 65535) {
                         // those who use ports above this will not be included in cycle
