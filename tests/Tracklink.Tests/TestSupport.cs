@@ -161,3 +161,57 @@ namespace Tracklink.Tests
     }
   }
 }
+
+namespace Tracklink.Tests
+{
+  using System;
+  using System.Diagnostics;
+  using System.IO;
+  using Tracklink.Tracker;
+
+  /// <summary>
+  /// The tracker stand-in on a temporary workspace, registered as the tracker registers itself.
+  /// </summary>
+  internal sealed class StandInTracker : IDisposable
+  {
+    public StandInTracker(string name, string trackerText)
+    {
+      Workspace = Path.Combine(Path.GetTempPath(), "tracklink-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Workspace);
+      Write(trackerText);
+      Registration.SetProgram(name, Program);
+      Registration.Set(ConnectionProtocol.INSTANCES, name, Workspace);
+    }
+
+    public string Workspace { get; private set; }
+
+    public static string Program
+    {
+      get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tracker.exe"); }
+    }
+
+    public void Write(string trackerText)
+    {
+      File.WriteAllText(Path.Combine(Workspace, "tracker.txt"), trackerText);
+    }
+
+    public void Start()
+    {
+      Process.Start(new ProcessStartInfo("mono", "\"" + Program + "\" \"" + Workspace + "\"") { UseShellExecute = false });
+    }
+
+    /// <summary>
+    /// Stops the stand-in of this workspace, whoever started it.
+    /// </summary>
+    public void Stop()
+    {
+      Process.Start(new ProcessStartInfo("pkill", "-f " + Workspace) { UseShellExecute = false }).WaitForExit();
+    }
+
+    public void Dispose()
+    {
+      Stop();
+      Directory.Delete(Workspace, true);
+    }
+  }
+}
