@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Tracklink.Application;
 using Tracklink.Tracker;
 using Xunit;
@@ -30,6 +32,29 @@ namespace Tracklink.Tests
       using (var dialog = new IntegrationDialog(settings)) {
         Assert.IsType<Deskzilla>(settings.Tracker);
         Assert.Contains("Deskzilla", dialog.Controls.Find("_integrateWithGroupBox", true).Single().Text);
+      }
+    }
+
+    private static IEnumerable<Control> Descendants(Control control)
+    {
+      return control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
+    }
+
+    [Theory]
+    [InlineData("OK", DialogResult.OK, typeof(JiraClient))]
+    [InlineData("Cancel", DialogResult.Cancel, null)]
+    public void IntegrationDialogGivesTheChosenTrackerOnOkOnly(string button, DialogResult result, Type tracker)
+    {
+      Registration.SetProgram("JiraClient", "/opt/jira/client.exe");
+      Registration.SetProgram("Deskzilla", "/opt/deskzilla/deskzilla.exe");
+      var settings = new Settings();
+      using (var dialog = new IntegrationDialog(settings)) {
+        dialog.Show();
+        Assert.Null(settings.Tracker);
+        Descendants(dialog).OfType<RadioButton>().Single(radio => radio.Text == "JIRA Client").Checked = true;
+        Descendants(dialog).OfType<Button>().Single(b => b.Text == button).PerformClick();
+        Assert.Equal(result, dialog.DialogResult);
+        Assert.Equal(tracker, settings.Tracker == null ? null : settings.Tracker.GetType());
       }
     }
   }
