@@ -59,7 +59,7 @@ namespace Tracklink.Tracker.Messages {
         "message outbox: began shutdown thread " + _dispatcher.Thread.ManagedThreadId + ". ",
         LogMessageType.STOPPED);
       // Needs Start() to have run first, since _dispatcher is set there. ExitAllFrames, run on the
-      // outbox thread, ends its Dispatcher.Run.
+      // outbox thread, ends the frame that Start() pushed.
       DispatcherEx.BeginInvoke(_dispatcher, Dispatcher.ExitAllFrames);
     }
 

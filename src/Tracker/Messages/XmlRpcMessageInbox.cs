@@ -43,7 +43,8 @@ namespace Tracklink.Tracker.Messages {
             // Start and Stop are no-ops when already in the requested state.
             if (_started) return;
             // Channel properties are rebuilt on each attempt, so a retry after a busy port (a
-            // SocketException, or under Mono an HttpListenerException) binds the newly incremented port. The loop ends only when some port binds.
+            // SocketException, or under Mono an HttpListenerException) binds the newly incremented
+            // port. The loop ends only when some port binds.
             IncreasePortUntilSucceed(() => _channel = new HttpServerChannel(CreateChannelProperties(), new XmlRpcServerFormatterSinkProvider()));
             // Clients address the service at the "RPC2" endpoint. Stop disconnects this same
             // object.
