@@ -80,11 +80,13 @@ namespace Tracklink {
       // Settings are applied in OnShown rather than the constructor. Setting Checked here raises
       // the CheckedChanged handlers, which write the same values back into _appSettings.
       _startAutomaticallyCheckBox.Checked = _appSettings.AutoStartTracker;
-      // Only the automatic choice is restored. When AutoWorkspaceSelect is false the designer
-      // default, which has automatic checked, stays in place, and its handler never fires to
-      // change the setting.
+      // When AutoWorkspaceSelect is false, Specify is checked and the text box shows the saved
+      // workspace, which OK then writes back.
       if (_appSettings.AutoWorkspaceSelect) {
         _selectAutomaticallyRadioButton.Checked = true;
+      } else {
+        _specifyRadioButton.Checked = true;
+        _specifyWorkspaceTextBox.Text = _appSettings.TrackerWorkspace;
       }
     }
 
@@ -108,12 +110,13 @@ namespace Tracklink {
 
     private void _specifyWorkspaceButton_Click(object sender, EventArgs e) {
       try {
-        var folderBrowserDialog = new FolderBrowserDialog {
+        using (var folderBrowserDialog = new FolderBrowserDialog {
           Description = "Select tracker workspace.",
           ShowNewFolderButton = true
-        };
-        if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK) {
-          _specifyWorkspaceTextBox.Text = folderBrowserDialog.SelectedPath;
+        }) {
+          if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK) {
+            _specifyWorkspaceTextBox.Text = folderBrowserDialog.SelectedPath;
+          }
         }
       } catch (Exception ex) {
         // Any failure while browsing is shown as a message so the dialog stays open.

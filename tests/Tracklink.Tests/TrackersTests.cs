@@ -57,5 +57,24 @@ namespace Tracklink.Tests
         Assert.Equal(tracker, settings.Tracker == null ? null : settings.Tracker.GetType());
       }
     }
+
+    [Fact]
+    public void IntegrationDialogShowsAndKeepsASpecifiedWorkspace()
+    {
+      Registration.SetProgram("JiraClient", "/opt/jira/client.exe");
+      Registration.SetProgram("Deskzilla", null);
+      var workspace = System.IO.Path.GetTempPath();
+      var settings = new Settings { AutoWorkspaceSelect = false, TrackerWorkspace = workspace };
+      using (var dialog = new IntegrationDialog(settings)) {
+        dialog.Show();
+        System.Windows.Forms.Application.DoEvents();
+        Assert.True(Descendants(dialog).OfType<RadioButton>().Single(radio => radio.Text == "S&pecify:").Checked);
+        Assert.Equal(workspace, dialog.Controls.Find("_specifyWorkspaceTextBox", true).Single().Text);
+        Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+        Assert.Equal(DialogResult.OK, dialog.DialogResult);
+        Assert.Equal(workspace, settings.TrackerWorkspace);
+        Assert.False(settings.AutoWorkspaceSelect);
+      }
+    }
   }
 }

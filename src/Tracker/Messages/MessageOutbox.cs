@@ -131,24 +131,28 @@ namespace Tracklink.Tracker.Messages {
     }
 
     private void SendMessage(Action sendingAction) {
-      if(Port != 0) {
-        // Callers block in 10 ms steps until Start() has set the dispatcher.
-        while (_dispatcher == null) {
-          Thread.Sleep(10);
-        }
-        DispatcherEx.BeginInvoke(_dispatcher, new Action(() => {
-          try {
-            sendingAction();
-          } catch(Exception ex) {
-            // Any exception, such as the tracker being unreachable, becomes SendFault instead of
-            // escaping into the outbox's dispatcher loop.
-            Util.log.Log(ex.ToString(), LogMessageType.ERROR);
-            OnSendFault();
+      // The port check and the held list share the lock of the Port setter, so a message is
+      // either sent or held for the next flush.
+      lock(this) {
+        if(Port != 0) {
+          // Callers block in 10 ms steps until Start() has set the dispatcher.
+          while (_dispatcher == null) {
+            Thread.Sleep(10);
           }
-        }));
-      } else {
-        // With port 0 the action is held as is, and OnOutboxPortSet sends it later.
-        _postponedMessages.Add(sendingAction);
+          DispatcherEx.BeginInvoke(_dispatcher, new Action(() => {
+            try {
+              sendingAction();
+            } catch(Exception ex) {
+              // Any exception, such as the tracker being unreachable, becomes SendFault instead of
+              // escaping into the outbox's dispatcher loop.
+              Util.log.Log(ex.ToString(), LogMessageType.ERROR);
+              OnSendFault();
+            }
+          }));
+        } else {
+          // With port 0 the action is held as is, and OnOutboxPortSet sends it later.
+          _postponedMessages.Add(sendingAction);
+        }
       }
     }
     protected void OnSendFault() {
