@@ -20,9 +20,9 @@ namespace Tracklink.Tracker.Messages {
             try {
                 // XmlRpcStruct is a Hashtable. A missing key yields null, and ToString then
                 // throws. The catch below logs it and no Pong is raised.
-                string trackerName = ((Hashtable)props)["trackerName"].ToString();
-                string trackerVer = ((Hashtable)props)["trackerVersion"].ToString();
-                string workspace = ((Hashtable)props)["workspace"].ToString();
+                string trackerName = props["trackerName"].ToString();
+                string trackerVer = props["trackerVersion"].ToString();
+                string workspace = props["workspace"].ToString();
                 Utilities.Util.log.Log(
                     String.Format("pong: \n\ttracker name:\t{0}\n\ttracker version:\t{1}\n\ttracker workspace:\t{2}\n\tconnection id:\t{3}\n",
                                     trackerName, trackerVer, workspace, connectionId), Utilities.LogMessageType.XMLRPC);
@@ -62,7 +62,7 @@ namespace Tracklink.Tracker.Messages {
                 {
                     // A missing name becomes an empty string rather than throwing. Invalid
                     // collections keep the empty name.
-                    collectionName = (((Hashtable)properties)["name"] ?? "").ToString();
+                    collectionName = (properties["name"] ?? "").ToString();
                     Utilities.Util.log.Log("name: " + collectionName);
                 }
                 Raise(WatchedCollectionAdd, new WatchedCollectionAddEventArgs(new ArtifactsCollectionData(collectionId, collectionName, valid)));
@@ -79,7 +79,7 @@ namespace Tracklink.Tracker.Messages {
                 Utilities.Util.log.Log(
                     "received CollectionUpdate with id " + collectionId + ". it's " + (valid ? "" : "not ") + "valid;", Utilities.LogMessageType.XMLRPC);
                 if (valid) {
-                    collectionName = (((Hashtable) properties)["name"] ?? "").ToString();
+                    collectionName = (properties["name"] ?? "").ToString();
                     Utilities.Util.log.Log("name: " + collectionName);
                     Utilities.Util.log.Log("urls:");
                     // Only read when valid, so a null list is tolerated for invalid updates. For
