@@ -139,7 +139,7 @@ namespace Tracklink.Tracker.Messages {
           while (_dispatcher == null) {
             Thread.Sleep(10);
           }
-          DispatcherEx.BeginInvoke(_dispatcher, new Action(() => {
+          DispatcherEx.BeginInvoke(_dispatcher, () => {
             try {
               sendingAction();
             } catch(Exception ex) {
@@ -148,7 +148,7 @@ namespace Tracklink.Tracker.Messages {
               Util.log.Log(ex.ToString(), LogMessageType.ERROR);
               OnSendFault();
             }
-          }));
+          });
         } else {
           // With port 0 the action is held as is, and OnOutboxPortSet sends it later.
           _postponedMessages.Add(sendingAction);
